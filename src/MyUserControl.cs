@@ -8,6 +8,7 @@ using System.Windows.Forms;
 using System.Runtime.InteropServices;
 using System.Runtime.CompilerServices;
 using System.Globalization;
+using System.IO;
 
 using AtomNET;
 
@@ -88,6 +89,11 @@ using AtomNET;
         public List<TNameTitlePair> m_ListNames = new List<TNameTitlePair>();
 
         protected bool m_bComboBoxesInternalChange = false;
+
+        public MyUserControl()
+        {
+            InitializeComponent();
+        }
 
         private void att()
         {
@@ -426,6 +432,7 @@ using AtomNET;
             this.comboBoxName.Name = "comboBoxName";
             this.comboBoxName.Size = new Size(136, 24);
             this.comboBoxName.TabIndex = 3;
+            this.comboBoxName.SelectedIndexChanged += new System.EventHandler(this.comboBoxFilter_SelectedIndexChanged);
             this.comboBoxSource.Anchor = ((AnchorStyles)((AnchorStyles.Left | AnchorStyles.Right)));
             this.comboBoxSource.DropDownStyle = ComboBoxStyle.DropDownList;
             this.comboBoxSource.FormattingEnabled = true;
@@ -434,6 +441,7 @@ using AtomNET;
             this.comboBoxSource.Name = "comboBoxSource";
             this.comboBoxSource.Size = new Size(136, 24);
             this.comboBoxSource.TabIndex = 2;
+            this.comboBoxSource.SelectedIndexChanged += new System.EventHandler(this.comboBoxFilter_SelectedIndexChanged);
             this.comboBoxGroup.Anchor = ((AnchorStyles)((AnchorStyles.Left | AnchorStyles.Right)));
             this.comboBoxGroup.DropDownStyle = ComboBoxStyle.DropDownList;
             this.comboBoxGroup.FormattingEnabled = true;
@@ -442,6 +450,7 @@ using AtomNET;
             this.comboBoxGroup.Name = "comboBoxGroup";
             this.comboBoxGroup.Size = new Size(136, 24);
             this.comboBoxGroup.TabIndex = 1;
+            this.comboBoxGroup.SelectedIndexChanged += new System.EventHandler(this.comboBoxFilter_SelectedIndexChanged);
             this.tableLayoutPanel1.Anchor = ((AnchorStyles)((((AnchorStyles.Top | AnchorStyles.Bottom)
                         | AnchorStyles.Left)
                         | AnchorStyles.Right)));
@@ -776,6 +785,125 @@ using AtomNET;
                 }
             }
             return false;
+        }
+
+        /// <summary>
+        /// Shows the current picture of the attached collection with its properties, and fills the
+        /// filter lists from the whole collection. An index outside the collection shows the first
+        /// picture; with no picture the no-image message is shown.
+        /// </summary>
+        public unsafe void UpdatePictureFromDocumentStorage()
+        {
+            CItemForStorage item = null;
+            m_ListSources.Clear();
+            m_ListGroups.Clear();
+            m_ListNames.Clear();
+            if (m_pPicturesCollection != null && m_pPicturesCollection->Size() > 0)
+            {
+                if (m_iPictureCurrentIndex < 0 || m_iPictureCurrentIndex >= m_pPicturesCollection->Size())
+                {
+                    m_iPictureCurrentIndex = 0;
+                }
+                for (int i = 0; i < m_pPicturesCollection->Size(); i++)
+                {
+                    CItemForStorage picture = m_pPicturesCollection->Item(i);
+                    ListNameTitlePair_CleverAdd(m_ListSources, new TNameTitlePair { Name = picture.Source, Title = picture.Source, NumberOf = 1 });
+                    ListNameTitlePair_CleverAdd(m_ListGroups, new TNameTitlePair { Name = picture.Group, Title = picture.Group, NumberOf = 1 });
+                    ListNameTitlePair_CleverAdd(m_ListNames, new TNameTitlePair { Name = picture.Name, Title = picture.Name, NumberOf = 1 });
+                }
+                item = m_pPicturesCollection->Item(m_iPictureCurrentIndex);
+            }
+
+            pictureBoxMain.Image = item == null ? null : Image.FromStream(new MemoryStream(item.Data));
+            label_NoImage.Visible = item == null;
+            labelName.Text = item == null ? "" : item.Name;
+            labelGroup.Text = item == null ? "" : item.Group;
+            labelSource.Text = item == null ? "" : item.Source;
+            textBoxComment.Text = item == null ? "" : item.Description;
+            labelDate.Text = item == null ? "" : item.Date.ToString("dd.MM.yyyy HH:mm", CultureInfo.InvariantCulture);
+            labelFormat.Text = item == null ? "" : new ImageFormatConverter().ConvertToString(pictureBoxMain.Image.RawFormat);
+            labelSize.Text = item == null ? "" : (item.Data.Length / 1024.0).ToString("0.0", m_NumberProvider) + " КБ";
+            labelImageSize.Text = item == null ? "" : pictureBoxMain.Image.Width + " x " + pictureBoxMain.Image.Height;
+
+            // The shown picture's entries are selected as an internal change, not as a user's pick.
+            m_bComboBoxesInternalChange = true;
+            UpdateFilterComboBox(comboBoxSource, m_ListSources, item == null ? null : item.Source);
+            UpdateFilterComboBox(comboBoxGroup, m_ListGroups, item == null ? null : item.Group);
+            UpdateFilterComboBox(comboBoxName, m_ListNames, item == null ? null : item.Name);
+            m_bComboBoxesInternalChange = false;
+
+            UpdatePictureScale();
+            UpdateIndexLabel();
+        }
+
+        private static void UpdateFilterComboBox(ComboBox comboBox, List<TNameTitlePair> list, string name)
+        {
+            comboBox.Items.Clear();
+            comboBox.Items.AddRange(list.ToArray());
+            comboBox.SelectedIndex = list.FindIndex(pair => pair.Name == name);
+        }
+
+        /// <summary>
+        /// A user's pick in a filter list shows the first picture whose source, group or name (as
+        /// the list is) is the picked entry.
+        /// </summary>
+        private unsafe void comboBoxFilter_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            if (m_bComboBoxesInternalChange)
+                return;
+
+            string name = ((TNameTitlePair)((ComboBox)sender).SelectedItem).Name;
+            for (int i = 0; i < m_pPicturesCollection->Size(); i++)
+            {
+                CItemForStorage picture = m_pPicturesCollection->Item(i);
+                if ((sender == comboBoxSource ? picture.Source : sender == comboBoxGroup ? picture.Group : picture.Name) == name)
+                {
+                    m_iPictureCurrentIndex = i;
+                    break;
+                }
+            }
+            UpdatePictureFromDocumentStorage();
+        }
+
+        /// <summary>
+        /// The factor the picture is drawn at: 1 at original size, in Zoom the largest that fits the box.
+        /// </summary>
+        private double GetPictureScale(Image image)
+        {
+            if (pictureBoxMain.SizeMode != PictureBoxSizeMode.Zoom)
+                return 1;
+            return Math.Min((double)pictureBoxMain.ClientSize.Width / image.Width, (double)pictureBoxMain.ClientSize.Height / image.Height);
+        }
+
+        private void UpdatePictureScale()
+        {
+            Image image = pictureBoxMain.Image;
+            labelImageScale.Text = image == null ? "" : (int)(GetPictureScale(image) * 100) + "%";
+        }
+
+        /// <summary>
+        /// Tells the picture's pixel under the pointer: the picture is drawn centred in the box at
+        /// the scale GetPictureScale gives. Off the picture the readout is hidden.
+        /// </summary>
+        private void pictureBoxMain_MouseMove(object sender, MouseEventArgs e)
+        {
+            Bitmap bitmap = pictureBoxMain.Image as Bitmap;
+            bool overPicture = false;
+            if (bitmap != null)
+            {
+                double scale = GetPictureScale(bitmap);
+                int x = (int)Math.Floor((e.X - (pictureBoxMain.ClientSize.Width - (int)(bitmap.Width * scale)) / 2) / scale);
+                int y = (int)Math.Floor((e.Y - (pictureBoxMain.ClientSize.Height - (int)(bitmap.Height * scale)) / 2) / scale);
+                overPicture = x >= 0 && y >= 0 && x < bitmap.Width && y < bitmap.Height;
+                if (overPicture)
+                {
+                    Color color = bitmap.GetPixel(x, y);
+                    labelPixelPosition.Text = "(" + x + "; " + y + ")";
+                    labelPixelColor.BackColor = color;
+                    labelPixelIntensity.Text = "i: " + (color.R + color.G + color.B) / 3;
+                }
+            }
+            labelPixelPosition.Visible = labelPixelColor.Visible = labelPixelIntensity.Visible = overPicture;
         }
 
         private void buttonClipboard_Click(object sender, EventArgs e)
