@@ -36,6 +36,7 @@ namespace Host
 
             Visualizer.Dock = DockStyle.Fill;
             Visualizer.sExePath = Path.GetDirectoryName(Application.ExecutablePath) + Path.DirectorySeparatorChar;
+            Visualizer.m_pMiddleMan = new MiddleMan();
             ClientSize = Visualizer.Size;
             Controls.Add(Visualizer);
             Visualizer.m_pPicturesCollection = m_pPictures;
