@@ -957,9 +957,13 @@ using AtomNET;
             UpdatePictureScale();
         }
 
-        private void pictureBoxMain_Click(object sender, EventArgs e)
+        private unsafe void pictureBoxMain_Click(object sender, EventArgs e)
         {
             m_iPictureCurrentIndex++;
+            if (m_pPicturesCollection == null || m_iPictureCurrentIndex >= m_pPicturesCollection->Size())
+            {
+                m_iPictureCurrentIndex = 0;
+            }
             UpdatePictureFromDocumentStorage();
         }
 
@@ -984,7 +988,7 @@ using AtomNET;
         /// </summary>
         private unsafe void buttonPrev_Click(object sender, EventArgs e)
         {
-            if (m_iPictureCurrentIndex == 0)
+            if (m_iPictureCurrentIndex <= 0)
             {
                 if (m_pPicturesCollection == null || m_pPicturesCollection->Size() == 0)
                 {

@@ -103,7 +103,12 @@ namespace AtomMediaVisualizer.Tests
             Clipboard.Clear();
             Click("buttonClipboard");
             MouseMove(10, 10);
+            // Clicks on the empty picture keep the index at 0, as Next does, so a later load starts at
+            // the first picture.
+            Raise("pictureBoxMain", "OnClick", EventArgs.Empty);
+            Raise("pictureBoxMain", "OnClick", EventArgs.Empty);
 
+            Assert.Equal(0, m_Host.Visualizer.m_iPictureCurrentIndex);
             Assert.Null(Get<PictureBox>("pictureBoxMain").Image);
             Assert.True(Get<Label>("label_NoImage").Visible);
             foreach (string label in new[] { "labelName", "labelGroup", "labelSource", "labelDate", "labelFormat", "labelSize", "labelImageSize", "labelImageScale", "labelIndex" })
