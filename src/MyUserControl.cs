@@ -95,7 +95,7 @@ using AtomNET;
             InitializeComponent();
         }
 
-        private void att()
+        private void DisposeComponents()
         {
             if (components != null)
             components.Dispose();
@@ -1047,7 +1047,7 @@ using AtomNET;
             {
                 try
                 {
-                    att();
+                    DisposeComponents();
                 }
                 finally
                 {
