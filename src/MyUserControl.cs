@@ -5,8 +5,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using System.Runtime.InteropServices;
-using System.Runtime.CompilerServices;
 using System.Globalization;
 using System.IO;
 
@@ -1041,9 +1039,9 @@ using AtomNET;
         /// Components are released before the base class. The finally block makes sure base.Dispose
         /// still runs if releasing them throws.
         /// </summary>
-        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool flag)
+        protected override void Dispose(bool disposing)
         {
-            if (flag)
+            if (disposing)
             {
                 try
                 {
